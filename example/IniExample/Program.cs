@@ -1,0 +1,38 @@
+using System;
+using System.IO;
+using PELTELOR.ElreVia.IniFiles;
+
+// Prints the sections of an INI file, raises [example] runs by one and saves the file.
+class Program
+{
+	static int Main(string[] args)
+	{
+		string path = args[0];
+		IniFile iniFile = new IniFile();
+		try
+		{
+			iniFile.Load(path);
+		}
+		catch(FileNotFoundException ex)
+		{
+			Console.WriteLine(ex.Message);
+			return 1;
+		}
+		foreach(IniSection iniSection in iniFile.Sections)
+		{
+			Console.WriteLine("[" + iniSection.GetSectionName() + "]");
+			for(int i = 1; i <= iniSection.CountEntry(); i++)
+			{
+				IniSectionEntry iniSectionEntry = iniSection.GetSectionEntry(i);
+				Console.WriteLine(iniSectionEntry.GetKey() + "=" + iniSectionEntry.GetValue());
+			}
+		}
+		if(iniFile.Find("example") == null)
+			iniFile.AddSection("example");
+		if(!iniFile.Find("example").HasEntry("runs"))
+			iniFile.AddEntry("example", "runs", "0");
+		iniFile.WriteInt("example", "runs", iniFile.ReadInt("example", "runs") + 1);
+		iniFile.Write(path);
+		return 0;
+	}
+}
