@@ -446,7 +446,7 @@ namespace PELTELOR.ElreVia.IniFiles
 			
 			int i;
 
-			for(i=0; i<=SectionAL.Capacity;i++)
+			for(i=0; i<SectionAL.Count;i++)
 			{
 				if(stName == NormalizeString(((IniSection)SectionAL[i]).GetSectionName()))
 				{
@@ -500,8 +500,10 @@ namespace PELTELOR.ElreVia.IniFiles
 					// of the line is used: "[Net" gives "Net".
 					iniSection.SetSectionName(st.Substring(1,end-1));
 					// Goes through the IniSection overload, which ignores a name that is already
-					// present instead of throwing.
+					// present instead of throwing. The entries that follow then go into the stored
+					// section, so a repeated header adds to the first one.
 					AddSection(iniSection);
+					iniSection = (IniSection)SectionHT[iniSection.GetSectionName()];
 				}
 				else if (iniSection != null && !st.StartsWith(";"))
 				{
@@ -823,7 +825,7 @@ namespace PELTELOR.ElreVia.IniFiles
 			stName = NormalizeString(stName);
 			int i;
 
-			for(i=0; i<=SectionEntryAL.Count;i++)
+			for(i=0; i<SectionEntryAL.Count;i++)
 			{
 				if(stName == NormalizeString(((IniSectionEntry)SectionEntryAL[i]).GetKey()))
 				{

@@ -54,6 +54,8 @@ namespace PELTELOR.ElreVia.IniFiles.Tests
 				Assert.Equal("port=80 host=a=b", Entries(iniFile.ReadSection(1)));
 				Assert.Equal(0, iniFile.ReadSection(2).CountEntry());
 			}
+			// Entries under a repeated header go into the first section of that name.
+			Assert.Equal("port=80 host=a", Entries(Parse("[Net]\nPort=80\n[other]\n[NET]\nHost=a\n").ReadSection("net")));
 			Assert.Throws<FileNotFoundException>(() => new IniFile().Load(Path.Combine(dir, "missing.ini")));
 		}
 
