@@ -560,7 +560,7 @@ namespace PELTELOR.ElreVia.IniFiles
 				// GetSectionEntry(int) is 1-based, hence j from 1 to CountEntry().
 				for (int j=1; j<=scSection.CountEntry(); j++)
 				{
-					IniSectionEntry scSectionEntry = (IniSectionEntry)scSection.GetSectionEntry(j);
+					IniSectionEntry scSectionEntry = scSection.GetSectionEntry(j);
 					stEntry = scSectionEntry.GetKey()+"="+scSectionEntry.GetValue();
 					sw.WriteLine(stEntry);
 				}
@@ -807,10 +807,9 @@ namespace PELTELOR.ElreVia.IniFiles
 		/// <param name="nPos">The position of the section entry that can be deleted. (first element (index) = 1, last element = count)</param>
 		public void DeleteSectionEntry(int nPos)
 		{
-			Object nt = SectionEntryAL[nPos-1];
 			// The hashtable keys are the entry keys as stored at add time, so GetKey removes the
 			// matching entry.
-			SectionEntryHT.Remove(((IniSectionEntry)nt).GetKey());
+			SectionEntryHT.Remove(((IniSectionEntry)SectionEntryAL[nPos-1]).GetKey());
 			SectionEntryAL.RemoveAt(nPos-1);
 		}
 
@@ -1055,8 +1054,7 @@ namespace PELTELOR.ElreVia.IniFiles
 			// Convert.ToUInt32 with base 16 accepts the value with or without "0x". "0xFF" and
 			// "FF" both give 255. SetValueHex writes uppercase digits without padding, so 255
 			// becomes "0xFF" and 0 becomes "0x0".
-			uint nHex = Convert.ToUInt32(stValue, 16);
-			return nHex;
+			return Convert.ToUInt32(stValue, 16);
 		}
 
 
@@ -1116,8 +1114,7 @@ namespace PELTELOR.ElreVia.IniFiles
 		*/
 		public IniSectionEntry Clone()
 		{
-			IniSectionEntry iniSectionEntryCopy = new IniSectionEntry(stKey, stValue);
-			return iniSectionEntryCopy;
+			return new IniSectionEntry(stKey, stValue);
 		}
 
 		/**
