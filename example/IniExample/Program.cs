@@ -18,15 +18,9 @@ class Program
 			Console.WriteLine(ex.Message);
 			return 1;
 		}
-		foreach(IniSection iniSection in iniFile.Sections)
-		{
-			Console.WriteLine("[" + iniSection.GetSectionName() + "]");
-			for(int i = 1; i <= iniSection.CountEntry(); i++)
-			{
-				IniSectionEntry iniSectionEntry = iniSection.GetSectionEntry(i);
-				Console.WriteLine(iniSectionEntry.GetKey() + "=" + iniSectionEntry.GetValue());
-			}
-		}
+		StreamWriter stdout = new StreamWriter(Console.OpenStandardOutput());
+		iniFile.Write(stdout);
+		stdout.Flush();
 		if(iniFile.Find("example") == null)
 			iniFile.AddSection("example");
 		if(!iniFile.Find("example").HasEntry("runs"))
